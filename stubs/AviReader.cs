@@ -119,6 +119,7 @@ namespace RiffLib
                 long next = s.Position + size + (size & 1);   // chunks are padded to even sizes
                 if (id == "RIFF" || id == "LIST")
                 {
+                    // Each strl list describes the next stream, numbered from 0 in hdrl.
                     string listType = ReadFourCC();
                     ReadChunks(Math.Min(next, end), listType == "strl" ? streamIndex++ : 0);
                 }
