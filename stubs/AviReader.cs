@@ -157,7 +157,8 @@ namespace RiffLib
         }
 
         /// <summary>
-        /// Rows are stored bottom-up, each padded to four bytes, in the bitmap's own BGR order.
+        /// Rows are stored bottom-up (top-down when the height is negative), each padded to four
+        /// bytes, in the bitmap's own BGR order.
         /// </summary>
         private Bitmap DecodeRgb24(byte[] data)
         {
