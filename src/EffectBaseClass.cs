@@ -187,6 +187,9 @@ namespace ZenriVel.PixelEditor.Effects
             // start by collecting all the properties.
             var tlp = new TableLayoutPanel();
             tlp.SuspendLayout();
+            // The editor's handlers, added to PropertiesUpdated at the end and removed from it
+            // when the table is disposed.
+            EventHandler updaters = null;
 
             tlp.ColumnCount = 2;
             tlp.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
@@ -212,9 +215,8 @@ namespace ZenriVel.PixelEditor.Effects
                         var cb = new CheckBox {Text = effectName};
                         // Controls show stored values only after OnPropertiesUpdated fires.
                         // Setting Checked here raises CheckedChanged, which writes the same value
-                        // back. Each call to AddEffectControls adds another set of handlers to
-                        // PropertiesUpdated.
-                        PropertiesUpdated += (o, e) => cb.Checked = Convert.ToBoolean(EffectProp.GetValue(this, null));
+                        // back.
+                        updaters += (o, e) => cb.Checked = Convert.ToBoolean(EffectProp.GetValue(this, null));
                         cb.CheckedChanged +=
                             (o, e) => EffectProp.SetValue(this, cb.Checked, null);
                         tlp.Controls.Add(cb);
@@ -237,7 +239,7 @@ namespace ZenriVel.PixelEditor.Effects
                         tlp.SetColumnSpan(tb, 2);
                         tb.Dock = DockStyle.Top;
 
-                        PropertiesUpdated += (o, e) => tb.Text = EffectProp.GetValue(this, null).ToString();
+                        updaters += (o, e) => tb.Text = EffectProp.GetValue(this, null).ToString();
 
                         btn.Click += (o, e) =>
                         {
@@ -266,7 +268,7 @@ namespace ZenriVel.PixelEditor.Effects
                         tlp.SetColumnSpan(tb, 2);
                         tb.Dock = DockStyle.Top;
 
-                        PropertiesUpdated += (o, e) => tb.Text = EffectProp.GetValue(this, null).ToString();
+                        updaters += (o, e) => tb.Text = EffectProp.GetValue(this, null).ToString();
 
                         btn.Click += (o, e) =>
                         {
@@ -315,7 +317,7 @@ namespace ZenriVel.PixelEditor.Effects
 
                         htmlEditor.BodyChanged += (o, e) => EffectProp.SetValue(this, htmlEditor.getHTML(), null);
 
-                        PropertiesUpdated += (o, e) => htmlEditor.setHTML(EffectProp.GetValue(this, null).ToString());
+                        updaters += (o, e) => htmlEditor.setHTML(EffectProp.GetValue(this, null).ToString());
 
                         tlp.Controls.Add(htmlEditor);
                         tlp.SetColumnSpan(htmlEditor, 2);
@@ -341,7 +343,7 @@ namespace ZenriVel.PixelEditor.Effects
                         // to value. This lines up only for enums numbered 0, 1, 2… in order, and
                         // inserting a member changes the stored value of every later one.
                         combo.Items.AddRange(Enum.GetNames(EffectProp.PropertyType));
-                        PropertiesUpdated += (o, e) => combo.SelectedIndex = Convert.ToInt32(EffectProp.GetValue(this, null));
+                        updaters += (o, e) => combo.SelectedIndex = Convert.ToInt32(EffectProp.GetValue(this, null));
                         combo.SelectedValueChanged += (o, e) => EffectProp.SetValue(this, combo.SelectedIndex, null);
                         SetDropDownWidth(combo);
                         tlp.Controls.Add(combo);
@@ -362,7 +364,7 @@ namespace ZenriVel.PixelEditor.Effects
                         var combo = new ComboBox();
                         combo.DropDownStyle = ComboBoxStyle.DropDownList;
                         combo.Items.AddRange(FontList.ToArray());
-                        PropertiesUpdated += (o, e) => combo.SelectedItem = EffectProp.GetValue(this, null).ToString();
+                        updaters += (o, e) => combo.SelectedItem = EffectProp.GetValue(this, null).ToString();
                         combo.SelectedValueChanged += (o, e) => EffectProp.SetValue(this, combo.SelectedItem.ToString(), null);
                         SetDropDownWidth(combo);
                         tlp.Controls.Add(combo);
@@ -379,7 +381,7 @@ namespace ZenriVel.PixelEditor.Effects
                         // outside Minimum..Maximum throws ArgumentOutOfRangeException. Stored
                         // decimals must therefore lie within 0..100.
                         var numctl = new NumericUpDown {Minimum = 0};
-                        PropertiesUpdated += (o, e) => numctl.Value = Convert.ToDecimal(EffectProp.GetValue(this, null));
+                        updaters += (o, e) => numctl.Value = Convert.ToDecimal(EffectProp.GetValue(this, null));
                         numctl.ValueChanged += (o, e) => EffectProp.SetValue(this, numctl.Value, null);
 
                         tlp.Controls.Add(numctl);
@@ -409,7 +411,7 @@ namespace ZenriVel.PixelEditor.Effects
                             AutoSize = true,
                         };
 
-                        PropertiesUpdated += (o, e) =>
+                        updaters += (o, e) =>
                         {
                             slider.Update(range);
                             labelValue.Text = slider.ToString();
@@ -438,6 +440,8 @@ namespace ZenriVel.PixelEditor.Effects
                 }
             }
 
+            PropertiesUpdated += updaters;
+            tlp.Disposed += (o, e) => PropertiesUpdated -= updaters;
             parent.Controls.Add(tlp);
             tlp.ResumeLayout(false);
             return tlp.Height;

@@ -139,6 +139,8 @@ namespace ZenriVel.PixelEditor.Effects
                     }
                     else
                     {
+                        // The file is reopened on the next render.
+                        LastFileName = string.Empty;
                         reader.Close();
                         reader = null;
                     }

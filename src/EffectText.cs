@@ -239,43 +239,44 @@ namespace ZenriVel.PixelEditor.Effects
                         // centred on zero, so 50 maps to 0 and 0 maps to -50.
                         this.e_Position_Offset.SetLockedValue(Convert.ToInt32(valText) - 50);
                     }
-                    // Unlike the other keys this is indexed directly, so a sequence without
-                    // CHOICE_Text_Dir1 throws KeyNotFoundException.
-                    switch (dicParms["CHOICE_Text_Dir1"])
+                    if (dicParms.TryGetValue("CHOICE_Text_Dir1", out valText))
                     {
-                        case "left":
-                            this.e_Movement = EffectBaseClass.RectangleMovement.left;
-                            break;
-                        case "right":
-                            this.e_Movement = EffectBaseClass.RectangleMovement.right;
-                            break;
-                        case "up":
-                            this.e_Movement = EffectBaseClass.RectangleMovement.up;
-                            break;
-                        case "down":
-                            this.e_Movement = EffectBaseClass.RectangleMovement.down;
-                            break;
-                        case "up-left":
-                            this.e_Movement = EffectBaseClass.RectangleMovement.up_left;
-                            break;
-                        case "down-left":
-                            this.e_Movement = EffectBaseClass.RectangleMovement.down_left;
-                            break;
-                        case "up-right":
-                            this.e_Movement = EffectBaseClass.RectangleMovement.up_right;
-                            break;
-                        case "down-right":
-                            this.e_Movement = EffectBaseClass.RectangleMovement.down_right;
-                            break;
-                        // The wavey style has no matching movement, so it is approximated as
-                        // leftward motion with a mid-range bounce.
-                        case "wavey L-R/up-down":
-                            this.e_Movement = EffectBaseClass.RectangleMovement.left;
-                            this.e_Bounce.SetLockedValue(50);
-                            break;
-                        default:
-                            this.e_Movement = EffectBaseClass.RectangleMovement.none;
-                            break;
+                        switch (valText)
+                        {
+                            case "left":
+                                this.e_Movement = EffectBaseClass.RectangleMovement.left;
+                                break;
+                            case "right":
+                                this.e_Movement = EffectBaseClass.RectangleMovement.right;
+                                break;
+                            case "up":
+                                this.e_Movement = EffectBaseClass.RectangleMovement.up;
+                                break;
+                            case "down":
+                                this.e_Movement = EffectBaseClass.RectangleMovement.down;
+                                break;
+                            case "up-left":
+                                this.e_Movement = EffectBaseClass.RectangleMovement.up_left;
+                                break;
+                            case "down-left":
+                                this.e_Movement = EffectBaseClass.RectangleMovement.down_left;
+                                break;
+                            case "up-right":
+                                this.e_Movement = EffectBaseClass.RectangleMovement.up_right;
+                                break;
+                            case "down-right":
+                                this.e_Movement = EffectBaseClass.RectangleMovement.down_right;
+                                break;
+                            // The wavey style has no matching movement, so it is approximated as
+                            // leftward motion with a mid-range bounce.
+                            case "wavey L-R/up-down":
+                                this.e_Movement = EffectBaseClass.RectangleMovement.left;
+                                this.e_Bounce.SetLockedValue(50);
+                                break;
+                            default:
+                                this.e_Movement = EffectBaseClass.RectangleMovement.none;
+                                break;
+                        }
                     }
                     break;
                 default:

@@ -117,5 +117,10 @@ public class TextTests
         parms["CHOICE_Text_Dir1"] = "down-right";
         text.ImportParms(EffectBaseClass.ImportXlights3, parms);
         Assert.Equal("Merry,50,down_right,20,10,50,22,True", text.Parms2String());
+        // A sequence without a direction keeps the movement, as a missing key keeps any setting.
+        parms.Remove("CHOICE_Text_Dir1");
+        parms["TEXTCTRL_Text_Line1"] = "Noel";
+        text.ImportParms(EffectBaseClass.ImportXlights3, parms);
+        Assert.Equal("Noel,50,down_right,20,10,50,22,True", text.Parms2String());
     }
 }
