@@ -355,12 +355,7 @@ namespace ZenriVel.PixelEditor.Effects
                     var adjustedFontSize = Math.Max(7, (fontSize * this.buffer.height) / 100); // 100 is 100% of height
 
                     var css = TheArtOfDev.HtmlRenderer.WinForms.HtmlRender.ParseStyleSheet(
-                    string.Concat(new object[]
-				    {
-					    "div.PEMAIN,p { margin: 0; white-space: nowrap; font-size: ",
-					    adjustedFontSize,
-					    "px; color:white; }"
-				    }), true);
+                        "div.PEMAIN,p { margin: 0; white-space: nowrap; font-size: " + adjustedFontSize + "px; color:white; }", true);
                     // The text is inserted unescaped, so users may include HTML markup; markup
                     // that fails to render is handled by the catch below.
                     var renderText = "<div class='PEMAIN'>" + this.e_Text + "</div>";
