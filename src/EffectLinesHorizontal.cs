@@ -34,7 +34,7 @@ namespace ZenriVel.PixelEditor.Effects
         {
             // Reset first, so any field missing from a shorter string keeps its default.
             ResetParms();
-            string[] parts = (parmString).Split(parmsepch);
+            string[] parts = parmString.Split(parmsepch);
 
             if (parts.Length > 0)
             {
@@ -58,7 +58,7 @@ namespace ZenriVel.PixelEditor.Effects
         public override void ResetParms()
         {
             e_Direction = HorizontalLineDirection.Bottom_to_Top;
-            e_Spacing.SetLockedValue(04);
+            e_Spacing.SetLockedValue(4);
             e_Speed.SetLockedValue(12);
         }
 
@@ -95,9 +95,8 @@ namespace ZenriVel.PixelEditor.Effects
             int color = colorCount - ((stateMod / spacing) % colorCount) - 1;
             while (pos < height)
             {
-                // Zero is Bottom_to_Top, which uses pos as the row directly. The other direction
-                // mirrors it.
-                int y = e_Direction == 0 ? pos : height - pos - 1;
+                // Bottom_to_Top uses pos as the row directly. The other direction mirrors it.
+                int y = e_Direction == HorizontalLineDirection.Bottom_to_Top ? pos : height - pos - 1;
                 DrawHorizontalLine(y, 0, width, buffer.GetColor(color));
                 color = (color + 1) % colorCount;
                 pos += spacing;

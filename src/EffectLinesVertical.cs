@@ -152,7 +152,7 @@ namespace ZenriVel.PixelEditor.Effects
 
             // At the top speed state grows by exactly one per frame, so lines move one column per
             // frame; speed 12 of 50 moves 0.24 columns per frame.
-            state += (double)this.e_Speed.GetValue(this.buffer.TimeRatio) / (double)this.e_Speed.Maximum;
+            state += this.e_Speed.GetValue(this.buffer.TimeRatio) / (double)this.e_Speed.Maximum;
         }
 
         /// <summary>
