@@ -18,14 +18,14 @@ namespace ZenriVel.PixelEditor.Effects
         {
             // The path is escaped so separator characters inside it cannot split the field when
             // read back.
-            return Uri.EscapeDataString(e_Movie_File).ToString() + parmsep + e_Scale_Image.ToString() + parmsep + e_Full_Length.ToString();
+            return Uri.EscapeDataString(e_Movie_File) + parmsep + e_Scale_Image.ToString() + parmsep + e_Full_Length.ToString();
         }
 
         public override void String2Parms(string parmString)
         {
             // Reset first, so missing trailing fields keep their defaults.
             ResetParms();
-            string[] parts = (parmString).Split(parmsepch);
+            string[] parts = parmString.Split(parmsepch);
 
             if (parts.Length > 0)
             {
