@@ -291,7 +291,6 @@ namespace ZenriVel.PixelEditor.Effects
                                 MessageBox.Show(ar.LastErrorMessage, "AVI Movie Error");
                             }
                             ar.Close();
-                            ar = null;
                         };
 
                         continue;
