@@ -177,10 +177,9 @@ namespace ZenriVel.PixelEditor.Effects
         }
         public override void WriteXmlCollections(XmlWriter writer)
         {
-            var wrColors = this.Colors2String();
             // Only the colour entries are written here, without the StartEndColors flag, so a
             // palette read back from XML keeps whatever flag it already had.
-            writer.WriteAttributeString("colors", wrColors);
+            writer.WriteAttributeString("colors", this.Colors2String());
         }
 
         public override void ReadXmlCollections(XmlReader reader)
