@@ -31,7 +31,7 @@ namespace Preview
             var picture = new PictureBox {Dock = DockStyle.Fill, BackColor = Color.DimGray};
             var editor = new Panel {Dock = DockStyle.Left, Width = 420, AutoScroll = true};
             var picker = new ComboBox {Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList};
-            picker.Items.AddRange(types.Select(t => (object)t.Name).ToArray());
+            picker.Items.AddRange(types.Select(t => t.Name).ToArray());
             form.Controls.Add(picture);
             form.Controls.Add(editor);
             form.Controls.Add(picker);
